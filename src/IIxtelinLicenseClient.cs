@@ -1,5 +1,4 @@
 using Ixtelin.Emily.Common;
-using Ixtelin.Emily.Exceptions;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;

@@ -49,7 +49,7 @@ internal static class StringExtensions
 	/// <param name="s">要转换的内容</param>
 	/// <param name="defaultValue">如果<paramref name="s"/>无法转换为整数时返回的默认值</param>
 	/// <returns>转换为的整数值，如果<paramref name="s"/>无法转换为整数则返回<paramref name="defaultValue"/></returns>
-	public static int ToInt(this string s, int defaultValue)
+	public static int ToInt(this string s, int defaultValue = 0)
 	{
 		int n;
 		return !string.IsNullOrEmpty(s) && int.TryParse(s, out n) ? n : defaultValue;
