@@ -54,10 +54,7 @@ namespace Ixtelin.License.Example
                 Console.WriteLine(string.Format("Code: {0}, RegisterTime: {1}, ExpireTime: {2}, Time: {3}",
                     result.Data.Code, result.Data.RegisterTime, result.Data.ExpireTime, result.Time));
                 return 0;
-            } catch (IxtelinLicenseRequestException ex) {
-                Console.WriteLine(ex.Message);
-                return 1;
-            } catch (InvalidOperationException ex) {
+            } catch (Exception ex) when (ex is IxtelinLicenseRequestException || ex is InvalidOperationException) {
                 Console.WriteLine(ex.Message);
                 return 1;
             }
