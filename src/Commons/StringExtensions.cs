@@ -72,10 +72,10 @@ internal static class StringExtensions
 		// branch.
 		if (DateTime.TryParse(s, out tm)) return tm;
 
-		long ms;
+		long seconds;
 		// A whole number that is not a date is read as seconds since 1970-01-01, so "60" becomes
 		// 00:01:00 that day; the result has unspecified kind.
-		if (long.TryParse(s, out ms)) return (new DateTime(1970, 1, 1, 0, 0, 0)).AddSeconds(ms);
+		if (long.TryParse(s, out seconds)) return (new DateTime(1970, 1, 1, 0, 0, 0)).AddSeconds(seconds);
 
 		return dt;
 	}
