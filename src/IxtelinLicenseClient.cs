@@ -119,7 +119,7 @@ namespace Ixtelin.License
             };
         }
 
-        public async Task<IxtelinLicenseResult<License>> GetCurrentLicenseAsync(Emily.Common.MachineID machineID) {
+        public async Task<IxtelinLicenseResult<License>> GetCurrentLicenseAsync(MachineID machineID) {
             var param = new Dictionary<string, object>();
             param.Add("DeviceFingerprint", machineID.ToDeviceFingerprintBase64());
             // HistoryCode is always sent as 0 and is serialised as the text "0".
@@ -187,11 +187,9 @@ namespace Ixtelin.License
             };
         }
 
-        public async Task<bool> IsRegisteredFreeTrialAsync(Emily.Common.MachineID machineID) {
-            var machineIDStr = machineID.ToDeviceFingerprintBase64();
-
+        public async Task<bool> IsRegisteredFreeTrialAsync(MachineID machineID) {
             var param = new Dictionary<string, object>();
-            param.Add("DeviceFingerprint", machineIDStr);
+            param.Add("DeviceFingerprint", machineID.ToDeviceFingerprintBase64());
 
             var request = this.CreateRequest("licensemachine/get", param);
 
@@ -212,10 +210,8 @@ namespace Ixtelin.License
         }
 
         public async Task<IxtelinLicenseResult<License>> RegisterFreeTrialAsync(MachineID machineID) {
-            var machineIDStr = machineID.ToDeviceFingerprintBase64();
-
             var param = new Dictionary<string, object>();
-            param.Add("DeviceFingerprint", machineIDStr);
+            param.Add("DeviceFingerprint", machineID.ToDeviceFingerprintBase64());
 
             var request = this.CreateRequest("licensemachine/post", param);
 
