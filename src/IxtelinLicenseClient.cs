@@ -246,7 +246,7 @@ namespace Ixtelin.License
             if (string.IsNullOrEmpty(this._apiVersion))
                 throw new InvalidOperationException("_apiVersion url can not be null or empty");
             if (string.IsNullOrEmpty(path))
-                throw new ArgumentNullException("urlFuncPart");
+                throw new ArgumentNullException("path");
             
             // _serverUrl is joined with a slash, so a trailing slash on ServerUrl produces a
             // double slash in the URL.
