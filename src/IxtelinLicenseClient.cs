@@ -302,8 +302,8 @@ namespace Ixtelin.License
         private XElement CreateParametersRecursively(XName name, Dictionary<string, object> values) {
             var xml = new XElement(name);
             foreach (var kv in values) {
-                if (kv.Value is Dictionary<string, object>)
-                    xml.Add(this.CreateParametersRecursively(kv.Key, kv.Value as Dictionary<string, object>));
+                if (kv.Value is Dictionary<string, object> children)
+                    xml.Add(this.CreateParametersRecursively(kv.Key, children));
                 else
                     xml.Add(new XElement(kv.Key, kv.Value));
             }
