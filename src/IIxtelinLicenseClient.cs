@@ -1,6 +1,4 @@
 using Ixtelin.Emily.Common;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
 
 namespace Ixtelin.License
