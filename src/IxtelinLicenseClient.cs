@@ -188,8 +188,10 @@ namespace Ixtelin.License
         }
 
         public async Task<bool> IsRegisteredFreeTrialAsync(MachineID machineID) {
+            var machineIDStr = machineID.ToDeviceFingerprintBase64();
+
             var param = new Dictionary<string, object>();
-            param.Add("DeviceFingerprint", machineID.ToDeviceFingerprintBase64());
+            param.Add("DeviceFingerprint", machineIDStr);
 
             var request = this.CreateRequest("licensemachine/get", param);
 
@@ -210,8 +212,10 @@ namespace Ixtelin.License
         }
 
         public async Task<IxtelinLicenseResult<License>> RegisterFreeTrialAsync(MachineID machineID) {
+            var machineIDStr = machineID.ToDeviceFingerprintBase64();
+
             var param = new Dictionary<string, object>();
-            param.Add("DeviceFingerprint", machineID.ToDeviceFingerprintBase64());
+            param.Add("DeviceFingerprint", machineIDStr);
 
             var request = this.CreateRequest("licensemachine/post", param);
 
